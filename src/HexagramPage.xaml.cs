@@ -53,7 +53,7 @@ namespace IChingWP7
                             hexImages[n].Opacity += stepSize;
                         }
 
-                        if ((n <= 0) && (hexImages[n].Opacity >= 1.0))
+                        if ((n >= 5) && (hexImages[n].Opacity >= 1.0))
                         {
                             killTimer();
                         }

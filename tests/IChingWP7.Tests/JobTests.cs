@@ -97,6 +97,20 @@ namespace IChingWP7.Tests
         }
 
         [Fact]
+        public void Read_AllSixLinesFadeInToFullOpacity()
+        {
+            phone.Command("go /HexagramPage.xaml?h=0101105");
+            Image[] lines = ShownLines();
+            Assert.All(lines, line => Assert.True(line.Opacity < 1));
+
+            DateTime deadline = DateTime.UtcNow.AddSeconds(5);
+            while (lines.Any(line => line.Opacity < 1) && DateTime.UtcNow < deadline)
+                Thread.Sleep(100);
+
+            Assert.All(lines, line => Assert.True(line.Opacity >= 1, line.Name + " stays at " + line.Opacity));
+        }
+
+        [Fact]
         public void Read_AnHShorterThanSevenLeavesThePageEmpty()
         {
             phone.Command("go /HexagramPage.xaml?h=111000");
