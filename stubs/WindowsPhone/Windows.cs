@@ -1,5 +1,6 @@
 // Stand-in for the phone runtime's System.Windows (no Windows Phone SDK can be had here): the application,
-// the element base classes and the XAML loader, with only the members that the app and its XAML use.
+// the element base classes, the input events and the UI thread's dispatcher, with only the members that the
+// app and its XAML use.
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
