@@ -52,23 +52,26 @@ namespace IChingWP7
 
         /// <summary>
         /// Runs on a timer thread every 100 ms. It cycles 1 to 8 and never returns to 0, so 0 stays
-        /// reserved for idle. Visibility changes must go through the Dispatcher.
+        /// reserved for idle. symNo and the visibility change only through the Dispatcher, and a tick
+        /// still under way when stopAnimation disposed the timer does nothing.
         /// </summary>
         public void AnimateSymbol(Object state)
         {
             MainPage mp = (MainPage)state;
 
-            if (symNo == 8)
-            {
-                symNo = 1;
-            }
-            else
-            {
-                symNo++;
-            }
-
             mp.Dispatcher.BeginInvoke(() =>
                                       {
+                                          if (animationTimer == null) { return; }
+
+                                          if (symNo == 8)
+                                          {
+                                              symNo = 1;
+                                          }
+                                          else
+                                          {
+                                              symNo++;
+                                          }
+
                                           mp.showSymbolNo(symNo);
                                       });
         }

@@ -86,6 +86,21 @@ namespace IChingWP7.Tests
         }
 
         [Fact]
+        public void Cast_AnAnimationTickLeftRunningAfterTheSixthTapDoesNotSpoilTheNextCast()
+        {
+            Tap(7);
+            phone.Command("back");
+            // A timer tick that was already under way when the sixth tap disposed the timers.
+            var page = (MainPage)phone.Page;
+            page.AnimateSymbol(page);
+            phone.Command("");
+            Tap(1);
+
+            Assert.True(phone.Running, phone.Failure?.ToString());
+            Assert.Equal("Tap the symbol 6 more times", Text("PageTitle"));
+        }
+
+        [Fact]
         public void Read_ShowsTheHexagramOfTheGivenLinesAndItsMovingLine()
         {
             phone.Command("go /HexagramPage.xaml?h=1110003");
